@@ -12,8 +12,8 @@ namespace TestRedisCMD
         {
             string key = "ptes";
             
-          // The pool is built from literal arguments here, so the Host and Port settings are not
-          // consulted.
+          // The pool is built from the Host and Port settings; the Host and Port arguments here
+          // are not used.
           var rpl =  RedisConnectionManager.Instance.GetRedisPool(null, 15, "", 6701, "");
 
           var client = rpl.BorrowInstance();

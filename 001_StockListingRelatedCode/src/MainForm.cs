@@ -1,17 +1,22 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Configuration;
 using MySql.Data.MySqlClient;
 using Dapper;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;//包含Regex正则表达式
 
 namespace StockListingRelatedCode {
-class Other {
+public partial class MainForm : Form {
+
+    public MainForm() {
+        InitializeComponent();
+    }
 
     //更正某些单位的查询规则：添加双引号
     private void button_Query_Click(object sender, EventArgs e) {
-        var mySql = new MySqlConnection("Server=db.example;uid=<db-user>;pwd=<db-password>;Database=AppDb_V5;charset=utf8;connection timeout=300;SslMode = none");
+        var mySql = new MySqlConnection(ConfigurationManager.ConnectionStrings["AppDb_V5"].ConnectionString);
         {
             mySql.Open();
 
