@@ -16,7 +16,7 @@ public partial class MainForm : Form {
 
     //更正某些单位的查询规则：添加双引号
     private void button_Query_Click(object sender, EventArgs e) {
-        var mySql = new MySqlConnection(ConfigurationManager.ConnectionStrings["AppDb_V5"].ConnectionString);
+        using (var mySql = new MySqlConnection(ConfigurationManager.ConnectionStrings["AppDb_V5"].ConnectionString))
         {
             mySql.Open();
 
@@ -55,8 +55,8 @@ public partial class MainForm : Form {
                     MessageBox.Show("数据库错误！" + ex.ToString());
                 }
             }
+            mySql.Close();
         }
-        mySql.Close();
     }
 }
 }

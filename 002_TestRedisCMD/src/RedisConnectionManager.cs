@@ -75,7 +75,7 @@ namespace TestRedisCMD
             }
             catch (Exception exp)
             {
-                return null;
+                throw;
             }
             finally
             {

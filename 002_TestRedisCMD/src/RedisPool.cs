@@ -32,6 +32,7 @@ namespace TestRedisCMD
             try
             {
                 Monitor.Enter(lockauth);
+                clientNullCount = 0;
 
                 while (true)
                 {
@@ -40,9 +41,9 @@ namespace TestRedisCMD
                         var velityItems = activedClients.Where(f => f.Value.delayTime <= DateTime.Now).Select(f => f.Key);
                         foreach (var item in velityItems)
                         {
+                            //超时的客户端只收回名额，借用者可能还在用，归还时再释放
                             RedisClientInfo outinfo;
-                            if (activedClients.TryRemove(item, out outinfo))
-                                outinfo.client.Dispose();
+                            activedClients.TryRemove(item, out outinfo);
 
                         }
                     }
@@ -52,7 +53,8 @@ namespace TestRedisCMD
                         if (activedClients.Count >= config.MaxPoolSize)
                         {
                             MessageBox.Show("Redis pool is full.");
-                            this.resetEvent.WaitOne();
+                            //等到有客户端归还，或已借出的客户端超时后再清理
+                            this.resetEvent.WaitOne(config.clientTimeOut > 0 ? TimeSpan.FromMilliseconds(config.clientTimeOut) : TimeSpan.FromMinutes(10));
                         }
                         else
                         {
@@ -95,15 +97,14 @@ namespace TestRedisCMD
 
         public void ReturnInstance(RedisClientInfo instance)
         {
-            if (objectPool.Count >= config.MaxPoolSize)
+            RedisClientInfo outinfo;
+            //已超时被收回的客户端不再放回池中
+            if (!activedClients.TryRemove(instance.hashId, out outinfo) || objectPool.Count >= config.MaxPoolSize)
             {
                 DestoryInstance(instance);
             }
             else
             {
-                RedisClientInfo outinfo;
-                activedClients.TryRemove(instance.hashId, out outinfo);
-
                 PushObject(instance);
                 resetEvent.Set();
             }

@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 namespace TestRedisCMD.Tests
@@ -55,6 +57,36 @@ namespace TestRedisCMD.Tests
             Assert.Equal(1, info.client.Incr("b"));
             pool.ReturnInstance(info);
             Assert.Equal(1, (long)manager.GetRedisDatabase("B", 1).StringGet("b"));
+        }
+
+        [Fact]
+        public void BorrowInstanceReclaimsExpiredClientsWithoutDisposingThem()
+        {
+            var pool = manager.GetRedisPool("F", 6);
+            var held = pool.BorrowInstance();
+            held.client.FlushDb();
+            held.delayTime = DateTime.Now.AddSeconds(-1); // 借用超时，仍在用
+            var other = pool.BorrowInstance();
+            Assert.Equal(1, held.client.Incr("f"));
+            pool.ReturnInstance(held);
+            pool.ReturnInstance(other);
+            Assert.Equal(2, pool.BorrowInstance().client.Incr("f"));
+
+            // 池满时，等到借出的客户端超时再借出新的
+            var full = new RedisPool(new RedisConfig { readWriteHosts = "127.0.0.1", readWritePort = 6701, MaxPoolSize = 1, clientTimeOut = 500, initalDb = 6 });
+            full.BorrowInstance();
+            RedisClientInfo next = null;
+            var borrower = new Thread(() =>
+            {
+                // 关掉 "Redis pool is full." 提示框
+                var closer = new System.Windows.Forms.Timer { Interval = 100 };
+                closer.Tick += (s, e) => { foreach (var form in Application.OpenForms.Cast<Form>().ToList()) form.Close(); };
+                closer.Start();
+                next = full.BorrowInstance();
+            }) { IsBackground = true };
+            borrower.Start();
+            Assert.True(borrower.Join(10000));
+            Assert.Equal(3, next.client.Incr("f"));
         }
 
         [Fact]
