@@ -23,7 +23,7 @@ namespace TestRedisCMD
         {
             config = redisConfig;
             CreateResetEvent();
-            CreateThriftPool();
+            CreateObjectPool();
         }
 
         public RedisClientInfo BorrowInstance()
@@ -38,8 +38,8 @@ namespace TestRedisCMD
                 {
                     if (activedClients.Count > 0)
                     {
-                        var velityItems = activedClients.Where(f => f.Value.delayTime <= DateTime.Now).Select(f => f.Key);
-                        foreach (var item in velityItems)
+                        var expiredItems = activedClients.Where(f => f.Value.delayTime <= DateTime.Now).Select(f => f.Key);
+                        foreach (var item in expiredItems)
                         {
                             //超时的客户端只收回名额，借用者可能还在用，归还时再释放
                             RedisClientInfo outinfo;
@@ -61,8 +61,8 @@ namespace TestRedisCMD
                             PushObject(CreateInstance());
                         }
                     }
-                    bool isSucces = objectPool.TryPop(out client);
-                    if (!isSucces) continue;
+                    bool isSuccess = objectPool.TryPop(out client);
+                    if (!isSuccess) continue;
                     if (client != null)
                         break;
                     else
@@ -101,7 +101,7 @@ namespace TestRedisCMD
             //已超时被收回的客户端不再放回池中
             if (!activedClients.TryRemove(instance.hashId, out outinfo) || objectPool.Count >= config.MaxPoolSize)
             {
-                DestoryInstance(instance);
+                DestroyInstance(instance);
             }
             else
             {
@@ -141,7 +141,7 @@ namespace TestRedisCMD
             }
         }
 
-        private void CreateThriftPool()
+        private void CreateObjectPool()
         {
             if (this.objectPool == null)
             {
@@ -150,22 +150,21 @@ namespace TestRedisCMD
 
         }
 
-        private void PushObject(RedisClientInfo transport)
+        private void PushObject(RedisClientInfo instance)
         {
-            this.objectPool.Push(transport);
+            this.objectPool.Push(instance);
         }
 
         private RedisClientInfo CreateInstance()
         {
             try
             {
-                RedisClientInfo thirtinfo = new RedisClientInfo();
-                var cm = new RedisClient(config.readWriteHosts, config.readWritePort, config.Password, config.initalDb);
-                thirtinfo.client = cm;
-                thirtinfo.lastActiveTime = DateTime.Now;
-                thirtinfo.hashId = Guid.NewGuid().ToString();
+                RedisClientInfo clientInfo = new RedisClientInfo();
+                clientInfo.client = new RedisClient(config.readWriteHosts, config.readWritePort, config.Password, config.initalDb);
+                clientInfo.lastActiveTime = DateTime.Now;
+                clientInfo.hashId = Guid.NewGuid().ToString();
                 count++;
-                return thirtinfo;
+                return clientInfo;
             }
             catch (Exception ex)
             {
@@ -174,7 +173,7 @@ namespace TestRedisCMD
             }
         }
 
-        private void DestoryInstance(RedisClientInfo instance)
+        private void DestroyInstance(RedisClientInfo instance)
         {
             instance.client.Dispose();
         }
