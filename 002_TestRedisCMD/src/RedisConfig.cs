@@ -15,7 +15,7 @@ namespace TestRedisCMD
         public int MaxPoolSize { get; set; }
 
         public string Password { get; set; }
-        public long initalDb { get; set; }
+        public long initialDb { get; set; }
 
         public int? poolTimeOut { get; set; }
         public long clientTimeOut { get; set; }

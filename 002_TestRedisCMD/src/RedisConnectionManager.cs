@@ -67,7 +67,7 @@ namespace TestRedisCMD
                         readWritePort = int.Parse(AppConfigSetting.Port),
                         MaxPoolSize = 200,
                         clientTimeOut = 60000,
-                        initalDb = initialDb
+                        initialDb = initialDb
                     };
                     _redisPoolCache[type + initialDb] = new RedisPool(config);
                 }

@@ -160,7 +160,7 @@ namespace TestRedisCMD
             try
             {
                 RedisClientInfo clientInfo = new RedisClientInfo();
-                clientInfo.client = new RedisClient(config.readWriteHosts, config.readWritePort, config.Password, config.initalDb);
+                clientInfo.client = new RedisClient(config.readWriteHosts, config.readWritePort, config.Password, config.initialDb);
                 clientInfo.lastActiveTime = DateTime.Now;
                 clientInfo.hashId = Guid.NewGuid().ToString();
                 count++;

@@ -73,7 +73,7 @@ namespace TestRedisCMD.Tests
             Assert.Equal(2, pool.BorrowInstance().client.Incr("f"));
 
             // 池满时，等到借出的客户端超时再借出新的
-            var full = new RedisPool(new RedisConfig { readWriteHosts = "127.0.0.1", readWritePort = 6701, MaxPoolSize = 1, clientTimeOut = 500, initalDb = 6 });
+            var full = new RedisPool(new RedisConfig { readWriteHosts = "127.0.0.1", readWritePort = 6701, MaxPoolSize = 1, clientTimeOut = 500, initialDb = 6 });
             full.BorrowInstance();
             RedisClientInfo next = null;
             var borrower = new Thread(() =>
