@@ -32,23 +32,20 @@ namespace TestRedisCMD
             }
         }
 
-        private ConcurrentDictionary<string, PooledRedisClientManager> _manager2 = new ConcurrentDictionary<string, PooledRedisClientManager>();
+        private ConcurrentDictionary<string, PooledRedisClientManager> _clientManagerCache = new ConcurrentDictionary<string, PooledRedisClientManager>();
 
         public IRedisClient GetRedisClient(string type = "Old", long initialDb = 0)
         {    
-            PooledRedisClientManager pool = _manager2.GetOrAdd(type+initialDb, CreateNewManager(type, initialDb));
-            var redis = pool.GetClient();
-            return redis;
+            PooledRedisClientManager pool = _clientManagerCache.GetOrAdd(type+initialDb, CreateNewManager(type, initialDb));
+            return pool.GetClient();
         }
 
         private PooledRedisClientManager CreateNewManager(string type, long initialDb = 0)
         {
             string Host = AppConfigSetting.Host;
             int Port = int.Parse(AppConfigSetting.Port);
-            var prcm = new PooledRedisClientManager(initialDb,
+            return new PooledRedisClientManager(initialDb,
                 new string[] { string.Format("{0}:{1}", Host, Port) });
-
-            return prcm;
         }
 
         object lockauth = new object();
@@ -73,17 +70,13 @@ namespace TestRedisCMD
                 }
                 return _redisPoolCache[type + initialDb];
             }
-            catch (Exception exp)
-            {
-                throw;
-            }
             finally
             {
                 Monitor.Exit(lockauth);
             }
         }
 
-        private ConcurrentDictionary<string, ConnectionMultiplexer> _concurrectConnection = new ConcurrentDictionary<string, ConnectionMultiplexer>();
+        private ConcurrentDictionary<string, ConnectionMultiplexer> _connectionMultiplexerCache = new ConcurrentDictionary<string, ConnectionMultiplexer>();
         public IDatabase GetRedisDatabase(string type = "Old", int initialDb = 0, string Host = "", string Port = "")
         {
             var conn = GetRedisConnectionMultiplexer(type, Host, Port);
@@ -93,52 +86,49 @@ namespace TestRedisCMD
         public ConnectionMultiplexer GetRedisConnectionMultiplexer(string type = "Old",
             string Host = "", string Port = "")
         {
-            if (!_concurrectConnection.ContainsKey(type))
+            if (!_connectionMultiplexerCache.ContainsKey(type))
             {
                 lock (type)
                 {
-                    if (!_concurrectConnection.ContainsKey(type))
+                    if (!_connectionMultiplexerCache.ContainsKey(type))
                     {
                         //从配置文件中获取redis主机地址和端口，配置文件是可以配置多个，用|隔开
                         var Hoststr = AppConfigSetting.Host;
                         var Portstr = AppConfigSetting.Port;
                         var hosts = Hoststr.Split('|');                     
                         var ports = Portstr.Split('|');
-                        List <string> tempList = new List<string>();
+                        List <string> endPoints = new List<string>();
 
                         if (hosts.Length == ports.Length)
                         {
                             for (int i = 0; i < hosts.Length; i++)
                             {
-                                var Host1 = hosts[i];                                 
-                                tempList.Add(string.Format("{0}:{1}", Host1, ports[i]));
+                                endPoints.Add(string.Format("{0}:{1}", hosts[i], ports[i]));
                             }
                         }
                         else if (hosts.Length > 1 && ports.Length == 1)
                         {
                             for (int i = 0; i < hosts.Length; i++)
                             {
-                                var Host1 = hosts[i];                               
-                                tempList.Add(string.Format("{0}:{1}", Host1, ports[0]));
+                                endPoints.Add(string.Format("{0}:{1}", hosts[i], ports[0]));
                             }
                         }
                         else if (hosts.Length == 1 && ports.Length > 1)
                         {
-                            var Host1 = hosts[0];
                             for (int i = 0; i < ports.Length; i++)
                             {                               
-                                tempList.Add(string.Format("{0}:{1}", Host1, ports[i]));
+                                endPoints.Add(string.Format("{0}:{1}", hosts[0], ports[i]));
                             }
                         }
                         else
                         {
                             throw new System.Exception("The elasticsearch config pool setting is error.");
                         }
-                        _concurrectConnection[type] = ConnectionMultiplexer.Connect(string.Join(",", tempList), null);
+                        _connectionMultiplexerCache[type] = ConnectionMultiplexer.Connect(string.Join(",", endPoints), null);
                     }
                 }
             }
-            return _concurrectConnection[type];
+            return _connectionMultiplexerCache[type];
         }
     }
 }
