@@ -35,8 +35,8 @@ namespace TestRedisCMD
                     {
                         var client1 = rpl.BorrowInstance();
 
-                        var aaaa = client1.client.Incr(key);
-                        Console.WriteLine("index:"+index+ " value:"+aaaa+"__________");
+                        var value = client1.client.Incr(key);
+                        Console.WriteLine("index:"+index+ " value:"+value+"__________");
                         // Skipped if Incr throws, so a failing iteration does not hand its client
                         // back.
                         rpl.ReturnInstance(client1);
@@ -56,8 +56,8 @@ namespace TestRedisCMD
                     {
                         var client1 = rpl.BorrowInstance();
 
-                        var aaaa = client1.client.Incr(key);
-                        Console.WriteLine("B————————index:" + index + " value:" + aaaa  );
+                        var value = client1.client.Incr(key);
+                        Console.WriteLine("B————————index:" + index + " value:" + value  );
                         rpl.ReturnInstance(client1);
                         Thread.Sleep(1);
                     }
@@ -75,9 +75,9 @@ namespace TestRedisCMD
                     {
                         var client1 = rpl.BorrowInstance();
 
-                        var aaaa = client1.client.Incr(key);
+                        var value = client1.client.Incr(key);
 
-                        Console.WriteLine("index:" + index + " value:" + aaaa );
+                        Console.WriteLine("index:" + index + " value:" + value );
 
                         rpl.ReturnInstance(client1);
                         Thread.Sleep(1);
