@@ -23,8 +23,8 @@ public partial class MainForm : Form {
             var list = mySql.Query<Organization>("select * from Organization");
             // Every row is loaded and then filtered in memory. Only rows with StockListing equal
             // to 12 are changed.
-            var list2 = list.Where(x => x.StockListing == 12);//询查规则只查询上市单位
-            foreach (var item in list2) {
+            var listedOrganizations = list.Where(x => x.StockListing == 12);//询查规则只查询上市单位
+            foreach (var item in listedOrganizations) {
                 //判断首个字母是不是双引号",以此退出，不会漏掉&、、、散查询
                 if (string.IsNullOrWhiteSpace(item.QueryRule)) { continue; }
                 // A rule that already starts with a double quote is skipped, so clicking again
@@ -33,8 +33,6 @@ public partial class MainForm : Form {
                 //对规则添加双引号
                 item.QueryRule = '"' + item.QueryRule;
                 //执行事务更新
-                var c = item.OrganizationID;//单位ID
-                var c2 = item.QueryRule;//新的查询规则
                 var strSql = new StringBuilder();
                 strSql.Append("update Organization set QueryRule=@a where OrganizationID=@b;");
                 try {
@@ -43,7 +41,7 @@ public partial class MainForm : Form {
                     var transaction = mySql.BeginTransaction();
                     try {
                         //进行数据的修改
-                        mySql.Execute(strSql.ToString(), new { a = c2, b = c }, transaction);
+                        mySql.Execute(strSql.ToString(), new { a = item.QueryRule, b = item.OrganizationID }, transaction);
                         transaction.Commit();
                     }
                     catch (Exception ex) {
